@@ -160,7 +160,7 @@ namespace ConferenceER_Reception.ViewModel
 
         private void subScriptionInfo()
         {
-            Subscription api = new Subscription();
+            SubscriptionInfo api = new SubscriptionInfo();
             api.RegistNumber = this.registNo;
             RestResponse response = null;
             try

@@ -98,9 +98,8 @@ namespace ConferenceER_Reception.Api.Request
                     {
                         strB.Append('&');
                     }
-                    // Keys and values go in unencoded, so characters such as '&', '=' or spaces
-                    // pass through as written.
-                    strB.Append(item.Key + "=" + item.Value);
+                    // Keys and values are URL-encoded, as in getParamsAsBytes.
+                    strB.Append(WebUtility.UrlEncode(item.Key) + "=" + WebUtility.UrlEncode(item.Value));
                     ++idx;
                 }
                 return strB.ToString();
