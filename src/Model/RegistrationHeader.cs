@@ -26,9 +26,6 @@ namespace ConferenceER_Reception.Model
         [DataMember(Name = "createDate")]
         public string CreateDate { get; set; }
 
-        [DataMember(Name = "updateDate")]
-        public string UpdateDate { get; set; }
-
         [DataMember(Name = "name")]
         public string Name { get; set; }
 
