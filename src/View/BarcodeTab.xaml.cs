@@ -1,4 +1,4 @@
-using ConferenceER_Reception.Util;
+using ConferenceER_Reception.Utils;
 using ConferenceER_Reception.ViewModel;
 using System.Text;
 using System.Windows;
