@@ -8,8 +8,6 @@ using System.Linq.Expressions;
 using Microsoft.Win32;
 using System.Diagnostics;
 using OfflineDataTable;
-using ConferenceER_Reception.Views;
-using ConferenceER_Reception.Services;
 using ConferenceER_Reception.Utils;
 using NLog;
 

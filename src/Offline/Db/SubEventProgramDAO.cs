@@ -29,9 +29,9 @@ namespace ConferenceER_Reception.Offline.Db
                         program.ProgramId = row.ProgramId;
                         program.ProgramName = row.Name;
                         if (row.StartTime != null)
-                            program.StartTime = ((DateTime)row.StartTime).ToString("HH:mm", CultureInfo.InvariantCulture);
+                            program.StartTime = row.StartTime;
                         if (row.EndTime != null)
-                            program.EndTime = ((DateTime)row.EndTime).ToString("HH:mm", CultureInfo.InvariantCulture);
+                            program.EndTime = row.EndTime;
 
                         result.Add(program);
                     }
