@@ -45,7 +45,6 @@ namespace ConferenceER_Reception.Model
         public void AddSubEventCondition(SubEventCondition condition)
         {
             SubEvents = (SubEvents ?? new SubEventCondition[0]).Concat(new[] { condition }).ToArray();
-            HasSubevent = true;
         }
     }
 

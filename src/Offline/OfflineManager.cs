@@ -62,7 +62,7 @@ namespace ConferenceER_Reception.Offline
 		{
 			// Recreates the database and drops every cache, so the next getter call reads from the
 			// new, empty database.
-			databaseManager.newDatabase();
+			databaseManager.newDatabase().Dispose();
 			eventInfo = null;
 			header = null;
 			registrations = null;
@@ -481,7 +481,7 @@ namespace ConferenceER_Reception.Offline
 			catch (WebException webException)
 			{
 				// レスポンスの文字列をコンソールに表示
-				Console.Error.WriteLine("Status Code : {0}", ((HttpWebResponse)webException.Response).StatusCode);
+				Console.Error.WriteLine("Status Code : {0}", ((HttpWebResponse)webException.Response)?.StatusCode);
 				Console.Error.WriteLine(webException.Message);
 				throw webException;
 			}
@@ -530,7 +530,7 @@ namespace ConferenceER_Reception.Offline
 			catch (WebException webException)
 			{
 				// レスポンスの文字列をコンソールに表示
-				Console.Error.WriteLine("Status Code : {0}", ((HttpWebResponse)webException.Response).StatusCode);
+				Console.Error.WriteLine("Status Code : {0}", ((HttpWebResponse)webException.Response)?.StatusCode);
 				Console.Error.WriteLine(webException.Message);
 				throw webException;
 			}
