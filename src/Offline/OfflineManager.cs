@@ -354,12 +354,16 @@ namespace ConferenceER_Reception.Offline
 
 				// 6.Subscription情報を取得する
 				Subscription[] subscriptions = subscriptionsApi();
+				if (subscriptions == null || subscriptions.Length == 0)
+				{
+					throw new UIException("申し込みデータが含まれていないため、オフラインデータは保存されませんでした。");
+				}
 
 				// ７.DB作成
 				reset();
-				// Every API call above finishes before reset() wipes the database, so a network
-				// failure leaves the previous offline data untouched. From this point the old data
-				// is gone.
+				// Every API call above finishes, and an empty subscription list is refused, before
+				// reset() wipes the database, so such a failure leaves the previous offline data
+				// untouched. From this point the old data is gone.
 				connection = databaseManager.createDatabaseConnection();
 
 				// 8.イベント情報取得
@@ -395,9 +399,7 @@ namespace ConferenceER_Reception.Offline
 				}
 				else
 				{
-					// Thrown after the event, sub-event, header and registration rows are already
-					// written. The caches stay cleared by reset(), so later getters read those
-					// rows back from the new database.
+					// Not reached: an empty list is refused before reset() above.
 					throw new UIException("申し込みデータが含まれていないため、オフラインデータは保存されませんでした。");
 				}
 
