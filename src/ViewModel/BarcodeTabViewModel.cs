@@ -103,10 +103,9 @@ namespace ConferenceER_Reception.ViewModel
             catch (System.Net.WebException ex)
             {
                 parent.getParent().apiExceptionHandler.handleException(ex);
+                return;
             }
 
-            // If processApi threw a WebException, response is still null here and this line
-            // throws; the caller swallows that exception.
             HttpStatusCode code = response.statusCode;
             // Both the HTTP status and the body status flag must be successful before the form is
             // shown.

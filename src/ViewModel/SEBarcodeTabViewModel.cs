@@ -126,6 +126,7 @@ namespace ConferenceER_Reception.ViewModel
             catch (System.Net.WebException ex)
             {
                 parent.getParent().apiExceptionHandler.handleException(ex);
+                return;
             }
 
             HttpStatusCode code = response.statusCode;
@@ -170,6 +171,7 @@ namespace ConferenceER_Reception.ViewModel
             catch (System.Net.WebException ex)
             {
                 parent.getParent().apiExceptionHandler.handleException(ex);
+                return;
             }
 
             HttpStatusCode code = response.statusCode;
