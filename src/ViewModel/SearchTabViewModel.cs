@@ -54,8 +54,8 @@ namespace ConferenceER_Reception.ViewModel
                 {
                     if (!parent.getParent().OfflineMode)
                     {
-                        // headApi returns null on any API failure, and the next line then throws,
-                        // because the null is not checked.
+                        // headApi returns null on any API failure; the list is then null and the
+                        // next read asks again.
                         _searchHeader = headApi();
                     }
                     else
@@ -66,7 +66,7 @@ namespace ConferenceER_Reception.ViewModel
                 }
                 // Returns the search field list as an ordered key and label map; its order sets
                 // the default selection below.
-                return _searchHeader.getSearchHeader();
+                return _searchHeader == null ? null : _searchHeader.getSearchHeader();
             }
             private set { }
         }
@@ -78,8 +78,8 @@ namespace ConferenceER_Reception.ViewModel
             get
             {
                 // A default DictionaryEntry has a null Key, which means no field has been chosen
-                // yet.
-                if (_selectedItem.Key != null)
+                // yet; it is returned as is while the search list can't be read.
+                if (_selectedItem.Key != null || SearchLabels == null)
                 {
                     return _selectedItem;
                 }
@@ -357,8 +357,8 @@ namespace ConferenceER_Reception.ViewModel
         /// <returns>検査結果</returns>
         private bool _validation()
         {
-            // Never true in practice, because the SelectedItem getter falls back to the first
-            // search field.
+            // True only when the search header could not be read, because the SelectedItem
+            // getter otherwise falls back to the first search field.
             if (SelectedItem.Key == null)
             {
                 AddError(PROP_SEARCH_ITEM, "検索項目を選択してください。");
