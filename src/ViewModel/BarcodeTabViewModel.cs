@@ -48,13 +48,12 @@ namespace ConferenceER_Reception.ViewModel
                 {
                     try
                     {
-                        // Exceptions are swallowed, so a failed online lookup leaves the previous
-                        // message hidden.
+                        // Any other failure of the online lookup is shown as a field error.
                         memberInfo();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        setError("エラーが発生しました。" + ex.Message);
                     }
                 }
                 else
@@ -184,9 +183,9 @@ namespace ConferenceER_Reception.ViewModel
                     return;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                setError("エラーが発生しました。" + ex.Message);
             }
         }
 

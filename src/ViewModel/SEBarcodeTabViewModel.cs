@@ -58,9 +58,9 @@ namespace ConferenceER_Reception.ViewModel
                         // attendee is registered for the selected program.
                         subScriptionInfo();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        AddError("RegistNumber", "エラーが発生しました。" + ex.Message);
                     }
                 }
                 else
@@ -189,9 +189,9 @@ namespace ConferenceER_Reception.ViewModel
                         this.parent.bSubEventCondition = res.SubEvents;
                         memberInfo();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        AddError("RegistNumber", "エラーが発生しました。" + ex.Message);
                     }
                     return;
                 }

@@ -162,12 +162,15 @@ namespace ConferenceER_Reception.ViewModel
             {
                 parent.getParent().apiExceptionHandler.handleException(ex);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Message = "エラーが発生しました。" + Environment.NewLine + ex.Message;
+                MessageCond = Visibility.Visible;
+                OnPropertyChanged("Message");
+                OnPropertyChanged("MessageCond");
             }
             // Null means the header could not be retrieved, whether the cause was handled as a
-            // WebException or swallowed as another exception.
+            // WebException or shown as another exception.
             return response == null ? null : response.Header;
         }
 
@@ -198,9 +201,9 @@ namespace ConferenceER_Reception.ViewModel
             {
                 parent.getParent().apiExceptionHandler.handleException(ex);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Message = "エラーが発生しました。" + Environment.NewLine + ex.Message;
             }
 
             if (response != null)
@@ -279,10 +282,10 @@ namespace ConferenceER_Reception.ViewModel
                                 list = offline.searchRegistration(eventId, _displayHeader, condition);
                             }
                             // A null list (API failure) and an empty list are both reported as no
-                            // matching data.
+                            // matching data, unless searchApi has set an error message.
                             if (list == null || list.Count < 1)
                             {
-                                Message = "該当するデータがありません";
+                                Message = Message ?? "該当するデータがありません";
                                 MessageCond = Visibility.Visible;
                                 this._viewSource.Source = null;
                                 SearchListVisibility = Visibility.Collapsed;
