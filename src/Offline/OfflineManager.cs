@@ -174,15 +174,15 @@ namespace ConferenceER_Reception.Offline
 		/// <returns></returns>
 		public RegistrationForm getRegistration(string eventId, string registNumber)
 		{
-			// Any failure becomes null, so callers cannot tell "not found" from a read error.
+			// Null means not found; a read error is thrown to the caller.
 			RegistrationsDAO dao = new RegistrationsDAO(getHeader(eventId));
 			try
 			{
 				return dao.getRegistration(eventId, registNumber);
 			}
-			catch
+			catch (Exception e)
 			{
-				return null;
+				throw e;
 			}
 		}
 		/// <summary>

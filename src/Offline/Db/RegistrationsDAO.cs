@@ -127,6 +127,7 @@ namespace ConferenceER_Reception.Offline.Db
                     }
                     catch (Exception e)
                     {
+                        throw e;
                     }
                     finally
                     {
