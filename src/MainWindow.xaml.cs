@@ -133,9 +133,8 @@ namespace ConferenceER_Reception
 		public double getCaptionHeight()
         {
 			double handleHeight = SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
-			// The handle height already covers two borders and is doubled again, so four borders
-			// are counted.
-			return SystemParameters.CaptionHeight + handleHeight * 2;
+			// Counts both resize borders and the caption, as getContentHeight subtracts them.
+			return SystemParameters.CaptionHeight + handleHeight;
 		}
 
 		/// <summary>

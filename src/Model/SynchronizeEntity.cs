@@ -60,9 +60,8 @@ namespace ConferenceER_Reception.Model
                     {
                         foreach (SubEventCondition subevent in subscription.SubEvents)
                         {
-                            // subevent.Id is read here before the null check on the next line, so
-                            // a null entry throws at this point.
-                            sb.Append("\t[").AppendLine().Append("\t\tサブイベントID = " + subevent.Id).AppendLine();
+                            // A null entry prints an empty ID and the "なし" line below.
+                            sb.Append("\t[").AppendLine().Append("\t\tサブイベントID = " + subevent?.Id).AppendLine();
                             if (subevent != null && subevent.Programs != null && subevent.Programs.Length != 0)
                             {
                                 sb.Append("\t\t[").AppendLine();

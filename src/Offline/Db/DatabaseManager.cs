@@ -79,8 +79,12 @@ namespace ConferenceER_Reception.Offline.Db
             try
             {
                 // The pattern matches both the live file and the timestamped backups, so backups
-                // alone make this return true. EnumerateFiles throws DirectoryNotFoundException
-                // when the folder is absent, because getDirectory does not create it.
+                // alone make this return true. getDirectory does not create the folder, so an
+                // absent folder means no files.
+                if (!Directory.Exists(folder))
+                {
+                    return false;
+                }
                 var files = Directory.EnumerateFiles(folder, "ConferenceER_Reception*.db");
                 if (files == null || files.Count() < 1)
                 {
