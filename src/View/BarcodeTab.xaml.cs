@@ -123,7 +123,7 @@ namespace ConferenceER_Reception.View
 		/// <summary>
 		/// テキストボックスにフォーカスを当てる
 		/// </summary>
-		private void applCodeBox_Ioaded(object sender, RoutedEventArgs e)
+		private void applCodeBox_Loaded(object sender, RoutedEventArgs e)
 		{
 			Keyboard.Focus(applCodeBox);
 		}

@@ -186,7 +186,7 @@ namespace ConferenceER_Reception.ViewModel
                     {
                         // The subevent conditions are stored on the parent before the member
                         // lookup, so the confirm flow can read them.
-                        this.parent.bSubEventCondition = res.SubEvents;
+                        this.parent.SubEventConditions = res.SubEvents;
                         memberInfo();
                     }
                     catch (Exception ex)

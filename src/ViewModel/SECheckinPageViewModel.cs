@@ -201,7 +201,7 @@ namespace ConferenceER_Reception.ViewModel
         /// <summary>
         /// 観覧券・理解除習い条件情報(親画面引き渡し情報)
         /// </summary>
-        public SubEventCondition[] bSubEventCondition
+        public SubEventCondition[] SubEventConditions
         {
             // Unlike the other parent-supplied properties, setting this raises no PropertyChanged.
             get { return subeventCon; }

@@ -87,12 +87,12 @@ namespace ConferenceER_Reception.ViewModel
                 {
                     // OrderedDictionary keys cannot be indexed directly, so they are copied to an
                     // array to take the first one.
-                    var f = SearchLabels.Keys;
-                    var x = new object[f.Count];
-                    f.CopyTo(x, 0);
-                    // Throws if the header yields no search fields, because x[0] is then out of
-                    // range.
-                    object firstKey = x[0];
+                    var keys = SearchLabels.Keys;
+                    var keyArray = new object[keys.Count];
+                    keys.CopyTo(keyArray, 0);
+                    // Throws if the header yields no search fields, because keyArray[0] is then
+                    // out of range.
+                    object firstKey = keyArray[0];
                     var firstValue = SearchLabels[firstKey];
                     return new DictionaryEntry()
                     {

@@ -109,9 +109,9 @@ namespace ConferenceER_Reception.Offline.Db
                             {
                                 // Only the first matching row is used, even if several rows share
                                 // the event ID and receipt number.
-                                var q = queryResult.GetEnumerator();
-                                q.MoveNext();
-                                TRegistration row = q.Current;
+                                var enumerator = queryResult.GetEnumerator();
+                                enumerator.MoveNext();
+                                TRegistration row = enumerator.Current;
                                 List<string> headerList = header.getDisplayItems();
                                 var form = createInstanceFromTRegistration(row, headerList);
                                 form.EventId = row.EventId;
@@ -119,8 +119,8 @@ namespace ConferenceER_Reception.Offline.Db
                                 form.Status = row.Status;
                                 form.UpdateDate = row.UpdateDate;
 
-                                q.Reset();
-                                q.Dispose();
+                                enumerator.Reset();
+                                enumerator.Dispose();
                                 return form;
                             }
                         }

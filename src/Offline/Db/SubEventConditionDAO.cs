@@ -35,9 +35,9 @@ namespace ConferenceER_Reception.Offline.Db
                     return null;
                 }
 
-                var x = data.GetEnumerator();
-                x.MoveNext();
-                TProgramRegistration record = x.Current;
+                var enumerator = data.GetEnumerator();
+                enumerator.MoveNext();
+                TProgramRegistration record = enumerator.Current;
 
                 var program = new ProgramCondition() { Id = record.ProgramId, Status = record.Status };
                 // UpdateDate stays null until a status update, so the program's last update is set
@@ -49,8 +49,8 @@ namespace ConferenceER_Reception.Offline.Db
                 var subevent = new SubEventCondition { Id = record.SubeventId };
                 subevent.AddProgramCondition(program);
 
-                x.Reset();
-                x.Dispose();
+                enumerator.Reset();
+                enumerator.Dispose();
                 return subevent;
             }
         }

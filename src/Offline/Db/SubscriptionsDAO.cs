@@ -116,7 +116,7 @@ namespace ConferenceER_Reception.Offline.Db
         private void insertTableData(Table<TProgramRegistration> aProgramTable, string registNumber, SubEventCondition aSubEventCondition)
         {
             // Each entry's Key is used as the program ID and its Value as the status.
-            foreach (var programId in aSubEventCondition.getProgramConditions())
+            foreach (var program in aSubEventCondition.getProgramConditions())
             {
                 var record = new TProgramRegistration();
                 record.EventId = eventId;
@@ -124,8 +124,8 @@ namespace ConferenceER_Reception.Offline.Db
                 record.SubeventId = aSubEventCondition.Id;
                 record.CreateDate = DateTime.Now;
                 record.UpdateDate = null;  // 申し込み時点では更新情報は無いため、nullをセットする。
-                record.ProgramId = programId.Key;
-                record.Status = programId.Value;
+                record.ProgramId = program.Key;
+                record.Status = program.Value;
                 aProgramTable.InsertOnSubmit(record);
             }
         }
