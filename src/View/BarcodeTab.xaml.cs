@@ -82,7 +82,6 @@ namespace ConferenceER_Reception.View
 
 				else if (key == Key.M)
 				{
-					string applcode = applCodeBox.Text;
 					// Blocks the UI thread for one second before submitting.
 					System.Threading.Thread.Sleep(1000);
 					pressEnter();

@@ -116,7 +116,6 @@ namespace ConferenceER_Reception.ViewModel
                 switchPageToConfirmTab(header, form);
                 return;
             }
-            string msgCode = response.code;
             string msg = response.message;
             if (code == HttpStatusCode.NotFound)
             {

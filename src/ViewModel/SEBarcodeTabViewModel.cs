@@ -138,7 +138,6 @@ namespace ConferenceER_Reception.ViewModel
                 switchPageToConfirmTab(header, form);
                 return;
             }
-            string msgCode = response.code;
             string msg = response.message;
             if (code == HttpStatusCode.NotFound)
             {
@@ -202,7 +201,6 @@ namespace ConferenceER_Reception.ViewModel
             }
             else
             {
-                string msgCode = response.code;
                 string msg = response.message;
                 if (code == HttpStatusCode.NotFound)
                 {
@@ -306,7 +304,7 @@ namespace ConferenceER_Reception.ViewModel
                     return;
                 }
                 //set program form with set status
-                  ProgramStatus = subEvent.Programs[0].Status; ;
+                  ProgramStatus = subEvent.Programs[0].Status;
                 switchPageToConfirmTab(header, form);
 
             }
