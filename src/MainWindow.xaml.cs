@@ -96,18 +96,18 @@ namespace ConferenceER_Reception
 					double dispHeight = SystemParameters.PrimaryScreenHeight;
 
 					// 画面の中央に
-					double posX = e.NewSize.Width;
-					double posY = e.NewSize.Height;
+					double winWidth = e.NewSize.Width;
+					double winHeight = e.NewSize.Height;
 
 					// Only recentres when the window overflows the primary screen. Example: screen
 					// height 1080, window height 600, Top 700 gives Top (1080-600)/2 = 240.
-					if ((this.Top + posY) > dispHeight)
+					if ((this.Top + winHeight) > dispHeight)
 					{
-						this.Top = (dispHeight - posY) / 2;
+						this.Top = (dispHeight - winHeight) / 2;
 					}
-					if ((this.Left + posX) > dispWidth)
+					if ((this.Left + winWidth) > dispWidth)
 					{
-						this.Left = (dispWidth - posX) / 2;
+						this.Left = (dispWidth - winWidth) / 2;
 					}
 				}
 			}
